@@ -164,6 +164,8 @@ public class GameProgress : MonoBehaviour
 
 	public void ActivatePressurePlate(PressurePlate plate, bool save = true)
 	{
+		plate.activated = true;
+
 		if(save)
 		{
 			SaveProgress();
@@ -172,6 +174,8 @@ public class GameProgress : MonoBehaviour
 
 	public void VisitLevelScreen(LevelScreen level, bool save = true)
 	{
+		level.visited = true;
+
 		if(save)
 		{
 			SaveProgress();

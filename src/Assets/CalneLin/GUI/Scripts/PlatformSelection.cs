@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlatformSelection
+{
+	public static void SaveSettings()
+	{
+		PlayerPrefs.Save();
+	}
+}
