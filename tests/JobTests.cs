@@ -145,19 +145,26 @@ public class JobTests
 		Selected(Game.gui.helpBtn);
 	}
 
+	// Opens the dialog from the selected main menu button, then goes back by its No and by Cancel.
+	static void DialogGoesBackOnNoOrCancel(GameObject dialog, CustomButton noBtn, CustomButton openBtn)
+	{
+		Play("submit");
+		Assert.True(dialog.activeSelf);
+		Selected(noBtn);
+		Play("submit");
+		Assert.False(dialog.activeSelf);
+		Selected(openBtn);
+		Play("submit", "cancel");
+		Assert.False(dialog.activeSelf);
+		Assert.True(Game.gui.mainMenu.activeSelf);
+		Selected(openBtn);
+	}
+
 	[Fact]
 	public void RestartDialogGoesBackOnNoOrCancelAndYesReloadsTheScene()
 	{
-		Play("coin 0", "pause", "down", "down", "submit");
-		Assert.True(Game.gui.restartDialog.activeSelf);
-		Selected(Game.gui.restartNoBtn);
-		Play("submit");
-		Assert.False(Game.gui.restartDialog.activeSelf);
-		Selected(Game.gui.restartBtn);
-		Play("submit", "cancel");
-		Assert.False(Game.gui.restartDialog.activeSelf);
-		Assert.True(Game.gui.mainMenu.activeSelf);
-		Selected(Game.gui.restartBtn);
+		Play("coin 0", "pause", "down", "down");
+		DialogGoesBackOnNoOrCancel(Game.gui.restartDialog, Game.gui.restartNoBtn, Game.gui.restartBtn);
 		GUIManager before = Game.gui;
 		Play("submit", "down", "submit");
 		Assert.NotSame(before, Game.gui);
@@ -183,16 +190,8 @@ public class JobTests
 	[Fact]
 	public void ExitDialogGoesBackOnNoOrCancelAndYesQuits()
 	{
-		Play("pause", "down", "down", "down", "submit");
-		Assert.True(Game.gui.exitDialog.activeSelf);
-		Selected(Game.gui.exitNoBtn);
-		Play("submit");
-		Assert.False(Game.gui.exitDialog.activeSelf);
-		Selected(Game.gui.exitBtn);
-		Play("submit", "cancel");
-		Assert.False(Game.gui.exitDialog.activeSelf);
-		Assert.True(Game.gui.mainMenu.activeSelf);
-		Selected(Game.gui.exitBtn);
+		Play("pause", "down", "down", "down");
+		DialogGoesBackOnNoOrCancel(Game.gui.exitDialog, Game.gui.exitNoBtn, Game.gui.exitBtn);
 		Assert.False(Host.quit);
 		Play("submit", "down", "submit");
 		Assert.True(Host.quit);
