@@ -360,10 +360,10 @@ public class GameProgress : MonoBehaviour
 			FileStream file = File.OpenRead(Application.persistentDataPath + "/progress.dat");
 			BinaryReader reader = new BinaryReader(file);
 
-			int transferCount = reader.ReadInt32();
+			int count = reader.ReadInt32();
 			int id;
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -391,9 +391,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -421,9 +421,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -451,9 +451,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -481,9 +481,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -511,9 +511,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -555,9 +555,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
@@ -585,9 +585,9 @@ public class GameProgress : MonoBehaviour
 				return;
 			}
 
-			transferCount = reader.ReadInt32();
+			count = reader.ReadInt32();
 
-			for(int i = 0; i < transferCount; i++)
+			for(int i = 0; i < count; i++)
 			{
 				id = reader.ReadInt32();
 				bool found = false;
