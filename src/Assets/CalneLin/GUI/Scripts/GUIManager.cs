@@ -219,7 +219,7 @@ public class GUIManager : MonoBehaviour
 	{
 		soundVolume = Mathf.Clamp(newVolume, 0, maxVolume);
 
-		audioMixer.SetFloat("SoundVol", soundVolume == 0 ? -80f : -5f * (5 - soundVolume));
+		audioMixer.SetFloat("SoundVol", soundVolume == 0 ? -80f : -5f * (maxVolume - soundVolume));
 		PlayerPrefs.SetInt("SoundVol", soundVolume);
 		PlatformSelection.SaveSettings();
 
@@ -237,7 +237,7 @@ public class GUIManager : MonoBehaviour
 	{
 		musicVolume = Mathf.Clamp(newVolume, 0, maxVolume);
 
-		audioMixer.SetFloat("MusicVol", musicVolume == 0 ? -80f : -5f * (5 - musicVolume));
+		audioMixer.SetFloat("MusicVol", musicVolume == 0 ? -80f : -5f * (maxVolume - musicVolume));
 		PlayerPrefs.SetInt("MusicVol", musicVolume);
 		PlatformSelection.SaveSettings();
 
