@@ -6,11 +6,11 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test plays the example's scene "Game" in a data folder of its own, as a player would.
-public class JobTests
+public class GameTests
 {
 	readonly string folder = Directory.CreateTempSubdirectory().FullName;
 
-	public JobTests()
+	public GameTests()
 	{
 		Time.timeScale = 1f;
 		Host.quit = false;
